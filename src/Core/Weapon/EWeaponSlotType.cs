@@ -1,0 +1,12 @@
+namespace Core.Weapon
+{
+	/// <summary>
+	/// Which input a weapon answers to.
+	/// </summary>
+	public enum EWeaponSlotType
+	{
+		PRIMARY_ATTACK,
+		ALT_ATTACK,
+		MODULE
+	}
+}

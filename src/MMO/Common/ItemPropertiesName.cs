@@ -1,0 +1,7 @@
+namespace MMO.Common
+{
+	public static class ItemPropertiesName
+	{
+		public const string Name = "name";
+	}
+}

@@ -1,0 +1,7 @@
+namespace MMO.Common.Mathv
+{
+	public class Vec4
+	{
+		public float x, y, z, w;
+	}
+}
