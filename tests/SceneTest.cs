@@ -1,9 +1,13 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 using Host;
 using LevelObjects;
 using MMO.Client.Unity;
+using MMO.Client.Unity.Items;
+using UI;
 using Utils.Joystick;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -28,6 +32,21 @@ namespace Game.Tests
 			get { return Core.Game.Instance.Rules.LocalPlayer; }
 		}
 
+		protected static MyItem Avatar
+		{
+			get { return NetGame.Instance.Avatar; }
+		}
+
+		protected static Camera MainCamera
+		{
+			get { return Core.Game.Instance.Rules.m_mainCamera; }
+		}
+
+		protected static ObjectLable LableOf(Transform anchore)
+		{
+			return Core.Game.Instance.Rules.m_canvas.GetComponentsInChildren<ObjectLable>().Single(l => l.Anchore == anchore);
+		}
+
 		protected static ForeignPlayer ViewOf(Item item)
 		{
 			return (ForeignPlayer)NetGame.Instance.GetView(item);
@@ -42,8 +61,22 @@ namespace Game.Tests
 		public void Dispose()
 		{
 			Engine.Clear();
+			Spawned.s_clones.Clear();
 			Joystick.SetValue("move", Vector3.zero);
 			Joystick.SetValue("attack", Vector3.zero);
 		}
 	}
 }
+
+	/// <summary>
+	/// Put on a prefab, it records each clone of it as the clone wakes.
+	/// </summary>
+	public class Spawned : MonoBehaviour
+	{
+		public static readonly List<GameObject> s_clones = new List<GameObject>();
+
+		private void Awake()
+		{
+			s_clones.Add(gameObject);
+		}
+	}

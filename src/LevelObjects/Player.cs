@@ -873,6 +873,17 @@ namespace LevelObjects
                 fKeyV2 = 0;
             }
 
+            // Past the same dead zone, the cannon faces the turret stick's direction, mapped to the
+            // camera as driving is.
+            if (Mathf.Abs(fKeyV2) > 0.02f || Mathf.Abs(fKeyH2) > 0.02f)
+            {
+                Vector3 vAimForward = ActiveCamera.transform.forward;
+                vAimForward.y = 0.0f;
+                Vector3 vCannonDir = vAimForward.normalized * fKeyV2 + ActiveCamera.transform.right * fKeyH2;
+                vCannonDir.y = 0.0f;
+                m_view.m_cannon.rotation = Quaternion.LookRotation(vCannonDir);
+            }
+
             if (canMove)
             {
                 
