@@ -91,9 +91,15 @@ namespace Host
 			ItemWeapon weapon = ((AvatarItem)item).Weapons[iSlotId];
 			KeyValuePair<int, float> module;
 			if (MODULES.TryGetValue(weapon.Id, out module))
+			{
+				Debug.Log(string.Format("server: item {0} starts interactor {1} for {2} s", item.Id, module.Key, module.Value));
 				m_game.StartInteractor(item, module.Key, module.Value);
+			}
 			else
+			{
+				Debug.Log(string.Format("server: item {0} casts a shot from slot {1}", item.Id, iSlotId));
 				m_game.CastBullet(new Bullet(item, iSlotId));
+			}
 		}
 	}
 }
