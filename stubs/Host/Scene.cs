@@ -63,6 +63,7 @@ namespace Host
 			go = Prefab("ForeignPlayer");
 			go.AddComponent<Rigidbody>();
 			factory.m_foreignPlayerPrefab = go.AddComponent<ForeignPlayer>();
+			factory.m_foreignPlayerPrefab.m_charController = go.AddComponent<CharacterController>();
 			factory.m_foreignPlayerPrefab.m_radarTeam1 = Child("RadarTeam1", go, Vector3.zero).transform;
 			factory.m_foreignPlayerPrefab.m_radarTeam2 = Child("RadarTeam2", go, Vector3.zero).transform;
 			factory.m_foreignPlayerPrefab.m_uiLableAnchore = Child("LableAnchore", go, new Vector3(0.0f, 2.5f, 0.0f)).transform;
