@@ -97,6 +97,7 @@ namespace Game.Tests
 			m_server.Enemy.ChangeState(EItemStates.DEAD);
 			Frames(1);
 			Assert.False(lable.gameObject.activeSelf);
+			Assert.True(enemy.View.GetComponent<Animator>().GetBool("dead"));
 			Assert.Equal(new[] { "HeavyTankBurning" }, Spawned.s_clones.Select(go => go.name));
 
 			m_server.Enemy.ChangeState(EItemStates.REMOVED);
@@ -138,6 +139,18 @@ namespace Game.Tests
 			Frames(1);
 			Assert.True(!enemy.m_radarTeam1.gameObject.activeSelf && enemy.m_radarTeam2.gameObject.activeSelf);
 			Assert.False(enemy.Lable.IsEnemy);
+		}
+
+		[Fact]
+		public void ARemovedItemNoLongerReachesItsView()
+		{
+			ForeignPlayer mate = ViewOf(m_server.Mate);
+			ObjectLable lable = mate.Lable;
+			NetGame.Instance.RemoveItem(m_server.Mate);
+			Frames(1);
+			Assert.True(mate == null);
+			m_server.Mate.ShowEmoji(":)");
+			Assert.Equal(string.Empty, lable.m_emoji.text);
 		}
 
 		[Fact]

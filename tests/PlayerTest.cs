@@ -114,6 +114,7 @@ namespace Game.Tests
 			Assert.Equal(new[] { "LightTankBurning" }, Spawned.s_clones.Select(go => go.name));
 			Assert.All(player.GetComponents<Collider>(), c => Assert.False(c.enabled));
 			Assert.True(Core.Game.Instance.Rules.m_deathScreen.activeSelf);
+			Assert.True(player.View.GetComponent<Animator>().GetBool("dead"));
 			Assert.False(lable.gameObject.activeSelf);
 
 			Avatar.ChangeState(EItemStates.DEAD);

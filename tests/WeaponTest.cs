@@ -114,6 +114,7 @@ namespace Game.Tests
 			Frames(50);
 			Assert.Equal(20.0f, LocalPlayer.FlyHeigth);
 			Assert.Equal(20.25f, LocalPlayer.transform.position.y, 1);
+			Assert.Equal(20.0f, LocalPlayer.View.GetComponent<Animator>().GetFloat("fly"));
 			Frames(150);
 			Assert.Equal(10.0f, LocalPlayer.FlyHeigth, 1);
 

@@ -127,15 +127,12 @@ namespace UnityEngine
 
 		public Color GetColor(string strName)
 		{
-			Color color;
-			return m_colors.TryGetValue(strName, out color) ? color : Color.white;
+			return m_colors.GetValueOrDefault(strName);
 		}
 
 		public Vector2 GetTextureOffset(string strName)
 		{
-			Vector2 vOffset;
-			m_offsets.TryGetValue(strName, out vOffset);
-			return vOffset;
+			return m_offsets.GetValueOrDefault(strName);
 		}
 
 		public void SetTextureOffset(string strName, Vector2 vOffset)
@@ -194,9 +191,7 @@ namespace UnityEngine
 
 		public float GetFloat(string strName)
 		{
-			float fValue;
-			m_floats.TryGetValue(strName, out fValue);
-			return fValue;
+			return m_floats.GetValueOrDefault(strName);
 		}
 
 		public void SetBool(string strName, bool bValue)
@@ -206,9 +201,7 @@ namespace UnityEngine
 
 		public bool GetBool(string strName)
 		{
-			bool bValue;
-			m_bools.TryGetValue(strName, out bValue);
-			return bValue;
+			return m_bools.GetValueOrDefault(strName);
 		}
 	}
 
@@ -240,9 +233,7 @@ namespace UnityEngine
 
 		public static float GetAxis(string strName)
 		{
-			float fValue;
-			s_axes.TryGetValue(strName, out fValue);
-			return fValue;
+			return s_axes.GetValueOrDefault(strName);
 		}
 
 		public static bool GetKey(KeyCode key) { return s_keys.Contains(key); }
@@ -302,12 +293,12 @@ namespace UnityEngine.UI
 	public class Text : Behaviour
 	{
 		public string text = string.Empty;
-		public Color color = Color.white;
+		public Color color;
 	}
 
 	public class Image : Behaviour
 	{
 		public float fillAmount = 1.0f;
-		public Color color = Color.white;
+		public Color color;
 	}
 }

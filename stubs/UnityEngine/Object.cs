@@ -91,7 +91,7 @@ namespace UnityEngine
 		/// An asset (a prefab and what lies under it) gets no messages and is not seen by physics or
 		/// Camera.main; its clones are ordinary scene objects.
 		/// </summary>
-		public bool IsAsset
+		internal bool IsAsset
 		{
 			get { return m_bAsset || (transform.parent != null && transform.parent.gameObject.IsAsset); }
 		}

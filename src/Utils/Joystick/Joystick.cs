@@ -12,9 +12,7 @@ namespace Utils.Joystick
 
 		public static Vector3 GetValue(string strName)
 		{
-			Vector3 vValue;
-			s_values.TryGetValue(strName, out vValue);
-			return vValue;
+			return s_values.GetValueOrDefault(strName);
 		}
 
 		public static void SetValue(string strName, Vector3 vValue)
