@@ -34,19 +34,22 @@ namespace Game.Tests
 			var item = new ForeignItem(9, new Vector3(-20.0f, 0.0f, 0.0f), EItemStates.ACTIVE) { IsServerAiUser = true, IsStaticPos = true };
 			var properties = new Dictionary<string, object>(m_server.Mate.Property);
 			properties["c0"] = new MMO.Common.Mathv.Vec4 { x = 0.0f, y = 1.0f, z = 0.0f, w = 1.0f };
+			properties["move_speed"] = 3;
+			properties["damage_mult"] = 150;
 			NetGame.Instance.AddItem(item, properties);
 			Frames(1);
 			ForeignPlayer tower = ViewOf(item);
 			Assert.Equal(string.Empty, tower.Lable.m_name.text);
 			Assert.Null(tower.GetComponent<Rigidbody>());
 			Assert.Equal(Color.green, tower.View.m_bodyRenderer.material.GetColor("_FirstColor"));
+			Assert.Equal(1.5f, tower.DamageMult);
 
 			item.ChangeProperty("c0", new MMO.Common.Mathv.Vec4 { x = 1.0f, y = 0.0f, z = 0.0f, w = 1.0f });
 			item.ChangeProperty("hp", 50);
-			item.ChangeProperty("damage_mult", 150);
+			item.ChangeProperty("damage_mult", 200);
 			Assert.Equal(Color.red, tower.View.m_bodyRenderer.material.GetColor("_FirstColor"));
 			Assert.Equal(0.5f, tower.Lable.m_hpBar.fillAmount);
-			Assert.Equal(1.5f, tower.DamageMult);
+			Assert.Equal(2.0f, tower.DamageMult);
 		}
 
 		[Fact]
@@ -63,6 +66,24 @@ namespace Game.Tests
 			m_server.Mate.LookTo(new Vector3(10.0f, 0.0f, -10.0f));
 			Frames(30);
 			Assert.True(Vector3.Angle(new Vector3(0.0f, 0.0f, -1.0f), mate.View.m_cannon.forward) < 1.0f);
+		}
+
+		[Fact]
+		public void AVehicleGoesOnFromWhereItWasAfterTimeOutOfSight()
+		{
+			Frames(50);
+			var item = new ForeignItem(9, new Vector3(-20.0f, 0.0f, 0.0f), EItemStates.ACTIVE);
+			NetGame.Instance.AddItem(item, new Dictionary<string, object>(m_server.Mate.Property));
+			item.Move(new Vector3(-20.0f, 0.0f, 0.0f), Moving(2.0f, 0.0f));
+			Frames(1);
+			ForeignPlayer view = ViewOf(item);
+			Assert.InRange(view.transform.position.x, -20.0f, -19.95f);
+
+			item.ChangeVisibility(false);
+			Frames(50);
+			item.ChangeVisibility(true);
+			Frames(1);
+			Assert.InRange(view.transform.position.x, -20.0f, -19.9f);
 		}
 
 		[Fact]

@@ -155,6 +155,9 @@ namespace Game.Tests
 			Avatar.ChangeProperty("damage_mult", 150);
 			Assert.Equal(7.0f, LocalPlayer.MoveSpeed);
 			Assert.Equal(1.5f, LocalPlayer.DamageMult);
+			Avatar.SetProperties(new Dictionary<string, object> { { "move_speed", 6 }, { "damage_mult", 200 } });
+			Assert.Equal(6.0f, LocalPlayer.MoveSpeed);
+			Assert.Equal(2.0f, LocalPlayer.DamageMult);
 
 			Vector3 vCamera = MainCamera.transform.position;
 			Avatar.ChangeProperty("team", 2);

@@ -159,13 +159,16 @@ namespace LevelObjects
 		}
 
 		/// <summary>
-		/// Called once per frame by the update queue; fDt is measured from the previous call and
-		/// not from Time.deltaTime.
+		/// Called once per frame by the update queue; fDt is measured from the attach or the previous
+		/// call, hidden or not, and not from Time.deltaTime.
 		/// </summary>
 		public void DoUpdate()
 		{
 			if (gameObject.activeInHierarchy == false)
+			{
+				m_fOldUpdateTime = Time.time;
 				return;
+			}
 
 			if (this.m_view == null)
 				return;
@@ -249,6 +252,7 @@ namespace LevelObjects
 			this.Item.OnShowEmoji += this.Item_OnShowEmoji;
 
 			Utils.UpdateQueue.AddToUpdateQueue(this);
+			m_fOldUpdateTime = Time.time;
 
 			var avatar = this.Item as MMO.Client.Unity.Items.AvatarItem;
 			avatar.onChangeWeapon += this.Item_ChangeWepon;
@@ -269,8 +273,10 @@ namespace LevelObjects
 			this.Item.VisibilityChanged -= this.Item_VisibilityChanged;
 			this.Item.PropertyChanged -= this.Item_PropertyChanged;
 			this.Item.OnShowEmoji -= this.Item_OnShowEmoji;
+			(this.Item as MMO.Client.Unity.Items.AvatarItem).onChangeWeapon -= this.Item_ChangeWepon;
 
 			Utils.UpdateQueue.RemoveFromUpdateQueue(this);
+			Destroy(m_colorizeMaterial);
 		}
 
 		private void Item_PropertyChanged(MMO.Client.Unity.Item item, string strName, object value)
@@ -412,13 +418,12 @@ namespace LevelObjects
 			this.Item_StateChanged(this.m_eState, this.m_eState);
 			this.Item_ChangeWepon();
 
-			// When both are present, only move_speed is applied here.
 			if (item.Property.ContainsKey("move_speed") == true)
 			{
 				var fSpeed = this.Item.Property["move_speed"] as int?;
 				this.MoveSpeed = fSpeed.Value;
 			}
-			else if (item.Property.ContainsKey("damage_mult"))
+			if (item.Property.ContainsKey("damage_mult"))
 			{
 				var fDamageMult = this.Item.Property["damage_mult"] as int?;
 				this.DamageMult = fDamageMult.Value/100.0f;

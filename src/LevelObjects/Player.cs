@@ -148,6 +148,7 @@ namespace LevelObjects
             Item.OnShowEmoji -= Item_OnShowEmoji;
             (Item as AvatarItem).onChangeWeapon -= Item_ChangeWepon;
             Utils.UpdateQueue.RemoveFromUpdateQueue(this);
+            Destroy(m_colorizeMaterial);
         }
 
         private void Item_OnShowEmoji(string emoji)
@@ -211,8 +212,7 @@ namespace LevelObjects
         }
 
         /// <summary>
-        /// Applies the full property set. Only one of team, move_speed and damage_mult is applied,
-        /// in that order of precedence.
+        /// Applies the full property set: the model, then team, move_speed and damage_mult.
         /// </summary>
         private void Item_SetProperty(MMO.Client.Unity.Item item)
         {
@@ -231,11 +231,11 @@ namespace LevelObjects
             {
                 Item_PropertyChanged(item, "team", item.Property["team"]);
             }
-            else if (item.Property.ContainsKey("move_speed"))
+            if (item.Property.ContainsKey("move_speed"))
             {
                 MoveSpeed = (int)(item.Property["move_speed"] as int?);
             }
-            else if (item.Property.ContainsKey("damage_mult"))
+            if (item.Property.ContainsKey("damage_mult"))
             {
                 DamageMult = (int)(item.Property["damage_mult"] as int?) / 100.0f;
             }
