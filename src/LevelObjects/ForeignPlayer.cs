@@ -289,13 +289,13 @@ namespace LevelObjects
 			{
 				// The cast to a nullable int means Value throws if the property is missing or is
 				// not an int.
-				var fSpeed = this.Item.Property["move_speed"] as int?;
-				this.MoveSpeed = fSpeed.Value;
+				var iSpeed = this.Item.Property["move_speed"] as int?;
+				this.MoveSpeed = iSpeed.Value;
 			}
 			else if (strName == "damage_mult")
 			{
-				var fDamageMult = this.Item.Property["damage_mult"] as int?;
-				this.DamageMult = fDamageMult.Value/100.0f;
+				var iDamageMult = this.Item.Property["damage_mult"] as int?;
+				this.DamageMult = iDamageMult.Value/100.0f;
 			}
 
 			// Colours are reapplied on every property change, not only when c0 or c1 change.
@@ -356,10 +356,10 @@ namespace LevelObjects
 				}
 			}
 			// Runs after the weapons are created so that their meshes also get the team colours.
-			var renderer = GetComponentsInChildren<MeshRenderer>() as MeshRenderer[];
+			var renderers = GetComponentsInChildren<MeshRenderer>() as MeshRenderer[];
 
-			foreach (var e in renderer)
-				e.material = m_colorizeMaterial;
+			foreach (var r in renderers)
+				r.material = m_colorizeMaterial;
 
 
 		}
@@ -420,13 +420,13 @@ namespace LevelObjects
 
 			if (item.Property.ContainsKey("move_speed") == true)
 			{
-				var fSpeed = this.Item.Property["move_speed"] as int?;
-				this.MoveSpeed = fSpeed.Value;
+				var iSpeed = this.Item.Property["move_speed"] as int?;
+				this.MoveSpeed = iSpeed.Value;
 			}
 			if (item.Property.ContainsKey("damage_mult"))
 			{
-				var fDamageMult = this.Item.Property["damage_mult"] as int?;
-				this.DamageMult = fDamageMult.Value/100.0f;
+				var iDamageMult = this.Item.Property["damage_mult"] as int?;
+				this.DamageMult = iDamageMult.Value/100.0f;
 			}
 
 			if (Item.IsStaticPos)
@@ -465,10 +465,10 @@ namespace LevelObjects
 			this.m_vPosMistake = item.Position - this.transform.position;
 			this.m_vSvVel = new Vector3(moved.m_fSvVelX, 0.0f, moved.m_fSvVelY);
 			this.m_vTargetPos = this.Item.Position;
-			var d = this.Item.Position - this.transform.position;
-			d.y = 0;
-			d.Normalize();
-			this.m_vNewTargetRotation = d;
+			var vDir = this.Item.Position - this.transform.position;
+			vDir.y = 0;
+			vDir.Normalize();
+			this.m_vNewTargetRotation = vDir;
 
 			// More than 10 units of drift is too much to blend away, so the vehicle is snapped
 			// into place.
@@ -533,8 +533,8 @@ namespace LevelObjects
 					this.m_uiView.gameObject.SetActive(false);
 				this.gameObject.SetActive(false);
 
-				var array = this.GetComponents<Collider>();
-				foreach (var col in array)
+				var cols = this.GetComponents<Collider>();
+				foreach (var col in cols)
 					col.enabled = false;
 
 				// The wreck explosion plays only when a dead vehicle is removed, not when a live
@@ -587,8 +587,8 @@ namespace LevelObjects
 
 				this.Item_ChangeWepon();
 
-				var array = this.GetComponents<Collider>();
-				foreach (var col in array)
+				var cols = this.GetComponents<Collider>();
+				foreach (var col in cols)
 					col.enabled = true;
 
 			}
@@ -600,11 +600,11 @@ namespace LevelObjects
 				return;
 
 			var iMaxHp = this.Item.Property["hp.max"] as int?;
-			var iMaxHp1 = this.Item.Property["hp"] as int?;
+			var iHp = this.Item.Property["hp"] as int?;
 
 			// hp divided by hp.max gives the bar fill, for example 30 of 120 gives 0.25; both
 			// properties must exist.
-			this.m_uiView.SetHpProgress((float) iMaxHp1.Value / (float) iMaxHp.Value);
+			this.m_uiView.SetHpProgress((float) iHp.Value / (float) iMaxHp.Value);
 		}
 	}
 }

@@ -702,7 +702,7 @@ namespace LevelObjects
         private void UpdateMoveView()
         {
             Vector3 rbPos = m_rb.position;
-            Vector3 dt = rbPos - m_vStartFrameRbPos;
+            Vector3 vDeltaPos = rbPos - m_vStartFrameRbPos;
 
             // Runs once per physics frame. m_vSpeed is the rigidbody displacement since the
             // previous physics frame divided by Time.deltaTime. For example, 0.1 units moved with
@@ -712,7 +712,7 @@ namespace LevelObjects
                 m_vStartFrameRbPos = rbPos;
                 // Time.deltaTime inside FixedUpdate equals the fixed timestep, so this divides by
                 // the physics step.
-                m_vSpeed = dt * (1.0f / Time.deltaTime);
+                m_vSpeed = vDeltaPos * (1.0f / Time.deltaTime);
                 m_iCurrPhysFrameId = m_iPhysFrameId;
             }
 
