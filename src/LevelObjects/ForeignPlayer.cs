@@ -254,13 +254,10 @@ namespace LevelObjects
 			Utils.UpdateQueue.AddToUpdateQueue(this);
 			m_fOldUpdateTime = Time.time;
 
-			var avatar = this.Item as MMO.Client.Unity.Items.AvatarItem;
-			avatar.onChangeWeapon += this.Item_ChangeWepon;
+			(this.Item as MMO.Client.Unity.Items.AvatarItem).onChangeWeapon += this.Item_ChangeWepon;
 
 			//init State
-			var ri = (this.Item as MMO.Client.Unity.Items.ForeignItem).Replication;
-			byte state = ri.m_state;
-			this.Item_StateChanged((EItemStates)state, this.m_eState);
+			this.Item_StateChanged((EItemStates)(this.Item as MMO.Client.Unity.Items.ForeignItem).Replication.m_state, this.m_eState);
 		}
 
 		protected override void OnDetachItem()
@@ -356,7 +353,7 @@ namespace LevelObjects
 				}
 			}
 			// Runs after the weapons are created so that their meshes also get the team colours.
-			var renderers = GetComponentsInChildren<MeshRenderer>() as MeshRenderer[];
+			var renderers = GetComponentsInChildren<MeshRenderer>();
 
 			foreach (var r in renderers)
 				r.material = m_colorizeMaterial;
@@ -385,7 +382,7 @@ namespace LevelObjects
 		{
 			// Builds the label, loads the vehicle model and applies the initial colours, weapons
 			// and hp; move and hp events are ignored until this has set m_bInited.
-			m_uiView = GameObject.Instantiate(m_uiViewPrefab) as UI.ObjectLable;
+			m_uiView = GameObject.Instantiate(m_uiViewPrefab);
 			m_uiView.Anchore = m_uiLableAnchore;
 			m_uiView.transform.SetParent(Core.Game.Instance.Rules.m_canvas.transform, false);
 			if (null != m_uiView)
@@ -483,11 +480,6 @@ namespace LevelObjects
 		{
 			if (this.State != EItemStates.ALIVE)
 				return;
-
-			Vector3 vForward = Vector3.forward;
-			var vrot = (m_vTargetPos - this.transform.position);
-			if (vrot.magnitude > 0.1f)
-				vForward = vrot;
 
 			// correct mistake position by x,z
 			this.transform.position = this.transform.position + m_vSvVel * fDt + m_vPosMistake * fDt;

@@ -13,8 +13,7 @@ namespace LevelObjects
 		{
 			base.OnStart();
 
-			var owner = this.transform.parent.GetComponent<ItemView>();
-			m_owner = owner;
+			m_owner = this.transform.parent.GetComponent<ItemView>();
 			StartCoroutine(UpdateView());
 		}
 

@@ -224,7 +224,7 @@ namespace LevelObjects
 
                 StaticData.vehicle record = StaticDb.Instance.vehicle[iId.Value];               
 
-                MoveSpeed = (int)Lerp(1.0f, 8.0f, (float)record.speed.Value / 100.0f);
+                MoveSpeed = (int)Lerp(1.0f, 8.0f, record.speed.Value / 100.0f);
             }
 
             if (item.Property.ContainsKey("team"))
@@ -265,7 +265,7 @@ namespace LevelObjects
             m_view.gameObject.layer = 15;
 
             m_viewOffset = m_view.transform.localPosition;
-            m_vTargetPos = base.transform.position;
+            m_vTargetPos = transform.position;
 
             m_vCannonStartLocalPos = m_view.m_cannon.localPosition;
 
@@ -338,13 +338,13 @@ namespace LevelObjects
                 {
                     if (item.Weapons[i] == null)
                     {
-                        Destroy((m_weaponControllers[i]).gameObject);
+                        Destroy(m_weaponControllers[i].gameObject);
                         m_weaponControllers[i] = null;
                         continue;
                     }
 
                    
-                    Destroy((m_weaponControllers[i]).gameObject);
+                    Destroy(m_weaponControllers[i].gameObject);
                     m_weaponControllers[i] = null;
 
                     m_weaponControllers[i] = Instantiate<WeaponController>(Factory.Instance.m_weapons[item.Weapons[i].Id]);
@@ -663,7 +663,6 @@ namespace LevelObjects
         public void FixedUpdate()
         {
             m_iPhysFrameId++;
-            Vector3 vMistake = m_vPosMistake - transform.position;
             // The vehicle drives only when it is ACTIVE and asked to move faster than 1 unit per
             // second. While FlyHeigth is above 2 it keeps driving in any state. Otherwise it only
             // turns toward the requested direction.
@@ -806,7 +805,6 @@ namespace LevelObjects
                 return;
             }
 
-            float dt = Time.time - m_fOldUpdateTime;
             m_fOldUpdateTime = Time.time;
 
 
@@ -921,11 +919,8 @@ namespace LevelObjects
                 m_bMove = false;
             }
 
-            Vector3 vMoveVec = Vector3.zero;
             if (m_bMove)
             {
-                vMoveVec = vAimDir * MoveSpeed;
-
                 m_vMoveSpeed = vAimDir * MoveSpeed;
             }
             else
